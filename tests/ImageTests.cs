@@ -1,0 +1,24 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xunit;
+
+public class ImageTests
+{
+    static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:8080/") };
+
+    [Theory]
+    [InlineData("?per=50", 75)]
+    [InlineData("", 1)]
+    [InlineData("?per=0", 1)]
+    [InlineData("?per=200", 150)]
+    public async Task ImageDrawsABarOfTheShare(string query, int width)
+    {
+        var response = await Http.GetAsync("Image.aspx" + query);
+        Assert.Equal("image/Png", response.Content.Headers.ContentType.MediaType);
+        byte[] png = await response.Content.ReadAsByteArrayAsync();
+        // the PNG header's IHDR holds width and height, big-endian, at bytes 16 and 20
+        Assert.Equal(width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+        Assert.Equal(15, png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23]);
+    }
+}
