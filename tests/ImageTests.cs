@@ -1,12 +1,8 @@
-using System;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Xunit;
 
 public class ImageTests
 {
-    static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:8080/") };
-
     [Theory]
     [InlineData("?per=50", 75)]
     [InlineData("", 1)]
@@ -14,7 +10,7 @@ public class ImageTests
     [InlineData("?per=200", 150)]
     public async Task ImageDrawsABarOfTheShare(string query, int width)
     {
-        var response = await Http.GetAsync("Image.aspx" + query);
+        var response = await Site.Browser().GetAsync("Image.aspx" + query);
         Assert.Equal("image/Png", response.Content.Headers.ContentType.MediaType);
         byte[] png = await response.Content.ReadAsByteArrayAsync();
         // the PNG header's IHDR holds width and height, big-endian, at bytes 16 and 20
