@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using MySqlConnector;
 using Xunit;
 
@@ -31,5 +35,28 @@ static class Site
         for (int i = 0; i < counts.Length; i++)
             Sql("INSERT INTO VoteItem (vote_id, content, count) VALUES (@p0, @p1, @p2)", id, question + "-" + (i + 1), counts[i]);
         return id;
+    }
+
+    // the id of option n (from 1) of a vote
+    public static int Option(int vote, int n) =>
+        Convert.ToInt32(Sql("SELECT id FROM VoteItem WHERE vote_id = @p0 ORDER BY id LIMIT 1 OFFSET @p1", vote, n - 1));
+
+    // posts the form of a page back as a browser does when a link button is clicked: with its hidden
+    // fields, text boxes and checked boxes, these fields changed, and target as __EVENTTARGET
+    public static async Task<string> PostBack(HttpClient browser, string url, string html, string target,
+        params (string Name, string Value)[] changed)
+    {
+        var fields = new Dictionary<string, string>();
+        foreach (Match input in Regex.Matches(html, "<input [^>]*>"))
+        {
+            string Attribute(string name) => WebUtility.HtmlDecode(Regex.Match(input.Value, " " + name + "=\"([^\"]*)\"").Groups[1].Value);
+            if (Attribute("type") is "hidden" or "text" || input.Value.Contains("checked=\"checked\""))
+                fields[Attribute("name")] = Attribute("value");
+        }
+        foreach (var (name, value) in changed)
+            if (value == null) fields.Remove(name); else fields[name] = value;
+        fields["__EVENTTARGET"] = target;
+        var response = await browser.PostAsync(url, new FormUrlEncodedContent(fields));
+        return await response.Content.ReadAsStringAsync();
     }
 }
