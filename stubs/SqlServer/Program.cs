@@ -100,9 +100,6 @@ static class Program
                 w.Write(new byte[] { 16, 0, 0, 0 });
                 Done(w, 0, 0);
                 break;
-            case 0x06: // attention: the request was already answered whole
-                Done(w, 0x20, 0);
-                break;
             default:
                 Execute(w, type, message);
                 break;
