@@ -327,6 +327,12 @@ namespace book08
 			{
 				conn.Open();
 				cmd.ExecuteNonQuery();
+				if (intDeleteVoteId == SelectedVoteID)
+				{
+					dgVotes.SelectedIndex = -1;
+					SelectedVoteID = -1;
+					panelOption.Visible=false;
+				}
 				
 			}
 			catch(SqlException eSQL)

@@ -65,6 +65,12 @@ public class ManageVoteTests
         html = await Site.PostBack(browser, "ManageVote.aspx", html, Link(html, "dgOptions", second, "删除"));
         Assert.DoesNotContain(">second", html);
         Assert.Equal(1L, Site.Sql("SELECT COUNT(*) FROM VoteItem WHERE vote_id = @p0", vote));
+
+        // deleting the vote whose options are shown closes them and selects no other vote, such as the next one
+        Site.AddVote("next " + Guid.NewGuid(), 0, false);
+        html = await Site.PostBack(browser, "ManageVote.aspx", html, Link(html, "dgVotes", vote, "删除"));
+        Assert.DoesNotContain("id=\"panelOption\"", html);
+        Assert.DoesNotContain("LightBlue", html);
     }
 
     [Fact]
