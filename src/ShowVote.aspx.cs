@@ -328,11 +328,12 @@ namespace book08
 			{
 				HttpCookie cookie = new HttpCookie(this.VoteID.ToString());
 				cookie.Value = "1";
-				Response.Cookies.Add(cookie);
 
-				this.DoVote();
-
-				Response.Write("<script>alert('投票成功！');</script>");
+				if (this.DoVote())
+				{
+					Response.Cookies.Add(cookie);
+					Response.Write("<script>alert('投票成功！');</script>");
+				}
 			}
 
 			this.GetVoteInfo();
@@ -341,8 +342,9 @@ namespace book08
 		/// <summary>
 		/// 投票
 		/// </summary>
-		private void DoVote()
+		private bool DoVote()
 		{
+			bool ok = true;
 			if (IsMulti)
 			{
 				foreach(ListItem item in cblOptions.Items)
@@ -364,6 +366,7 @@ namespace book08
 						catch(SqlException ex)
 						{
 							Response.Write(ex.Message);
+							ok = false;
 						}
 						finally 
 						{
@@ -389,12 +392,14 @@ namespace book08
 				catch(SqlException ex)
 				{
 					Response.Write(ex.Message);
+					ok = false;
 				}
 				finally 
 				{
 					conn.Close();
 				}
 			}
+			return ok;
 		}
 
 		private bool CheckInput()
