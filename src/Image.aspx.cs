@@ -58,7 +58,7 @@ namespace book08
 			// set ring
 			try
 			{
-				g.DrawRectangle(new System.Drawing.Pen(System.Drawing.Color.Pink),0,0,bmp.Width - 1,bmp.Height - 1);
+				g.DrawRectangle(System.Drawing.Pens.Pink,0,0,bmp.Width - 1,bmp.Height - 1);
 				
 				using (MemoryStream ms = new MemoryStream())
 				{
