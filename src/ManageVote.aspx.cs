@@ -88,7 +88,7 @@ namespace book08
 				panelAddVote.Visible=false;
 			}
 			//add javascript to validate the the add option text box
-			string sControlName=tbNewOption.UniqueID.ToString();
+			string sControlName=tbNewOption.UniqueID;
 			string sScript=string.Format("return (document.all('{0}').value != '');",sControlName);
 			lbAddOption.Attributes.Add("onclick",sScript);
 		}
